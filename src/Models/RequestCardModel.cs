@@ -1,0 +1,7 @@
+namespace ParkingGate___Software_Operator.Models
+{
+    public class RequestCardModel
+    {
+        public string CardId { get; set; }
+    }
+}
