@@ -22,7 +22,7 @@ namespace ParkingGate___Software_Operator.Utils
         {
             try
             {
-                client = new MqttClient("192.168.16.141");
+                client = new MqttClient(Config.IP_SERVER);
                 client.MqttMsgSubscribed += Client_MqttMsgSubscribed;
                 client.MqttMsgPublishReceived += Client_MqttMsgPublishReceived;
                 client.MqttMsgPublished += Client_MqttMsgPublished;
@@ -104,7 +104,7 @@ namespace ParkingGate___Software_Operator.Utils
                             {
                                 responseModel = JsonConvert.DeserializeObject<ResponseLoginModel>(messages[1]);
                                 LoginForm.Instance.GoToMainForm(responseModel.Status.Equals("Success"));
-                                isLoginIn = true;
+                                isLoginIn = responseModel.Status.Equals("Success");
                             }
                         }else if (messages[0].Equals("Keluar"))
                         {

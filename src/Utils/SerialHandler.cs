@@ -1,5 +1,6 @@
 using System;
 using System.IO.Ports;
+using ParkingGate___Software_Operator.Views;
 namespace ParkingGate___Software_Operator.Utils
 {
     class SerialHandler
@@ -24,7 +25,7 @@ namespace ParkingGate___Software_Operator.Utils
             }
         }
 
-        private void OpenPort()
+        public void OpenPort()
         {
             try
             {
@@ -40,7 +41,7 @@ namespace ParkingGate___Software_Operator.Utils
             }
         }
 
-        private void ClosePort()
+        public void ClosePort()
         {
             try
             {
@@ -62,6 +63,7 @@ namespace ParkingGate___Software_Operator.Utils
                 _port = (SerialPort)sender;
                 string messages = _port.ReadLine();
                 Console.WriteLine("data received " + messages);
+                MainForm.Instance.SendExitRequest(messages.Trim());
             }
             catch (Exception ex)
             {
