@@ -41,6 +41,7 @@ namespace ParkingGate___Software_Operator.Utils
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                Task.Run(TryReconnectAsync);
             }
         }
 
@@ -85,6 +86,7 @@ namespace ParkingGate___Software_Operator.Utils
         }
         public void CloseConnection()
         {
+            client.ConnectionClosed -= Client_ConnectionClosed;
             client.Disconnect();
         }
 

@@ -16,7 +16,6 @@ namespace uPLibrary.Networking.M2Mqtt
         TcpClient tcp;
         BinaryReader reader;
         ushort lastId;
-        bool closing;
 
         public bool IsConnected { get; private set; }
         public event EventHandler<MqttMsgPublishEventArgs> MqttMsgPublishReceived;
@@ -33,7 +32,6 @@ namespace uPLibrary.Networking.M2Mqtt
         {
             tcp = new TcpClient(host, 1883);
             reader = new BinaryReader(tcp.GetStream());
-            closing = false;
             Send(0x10, Str("MQTT"), new byte[] { 4, 2, 0, 0 }, Str(clientId));
             byte header;
             byte code = Read(out header)[1];
@@ -65,7 +63,6 @@ namespace uPLibrary.Networking.M2Mqtt
 
         public void Disconnect()
         {
-            closing = true;
             if (IsConnected)
             {
                 Send(0xE0);
@@ -104,10 +101,7 @@ namespace uPLibrary.Networking.M2Mqtt
             catch (Exception)
             {
                 IsConnected = false;
-                if (!closing)
-                {
-                    ConnectionClosed?.Invoke(this, EventArgs.Empty);
-                }
+                ConnectionClosed?.Invoke(this, EventArgs.Empty);
             }
         }
 
