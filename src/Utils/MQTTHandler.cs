@@ -29,7 +29,7 @@ namespace ParkingGate___Software_Operator.Utils
                 client.ConnectionClosed += Client_ConnectionClosed;
                 if (!client.IsConnected)
                 {
-                    byte code = client.Connect(clientId);
+                    client.Connect(clientId);
                 }
                 MsgId = client.Subscribe(new string[] { "/parking.response" }, new byte[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE });
                 if (client.IsConnected)
@@ -48,7 +48,7 @@ namespace ParkingGate___Software_Operator.Utils
         private void Client_ConnectionClosed(object sender, EventArgs e)
         {
             Console.WriteLine("Connection Closed to server");
-            var t = Task.Run(async delegate
+            Task.Run(async delegate
             {
                 await TryReconnectAsync();
             });
@@ -121,7 +121,7 @@ namespace ParkingGate___Software_Operator.Utils
             }
             catch(Exception ex)
             {
-                Console.WriteLine("An Error has ocurred at receiving data " + ex.Message); ;
+                Console.WriteLine("An Error has ocurred at receiving data " + ex.Message);
             }
 
         }
